@@ -11,6 +11,37 @@ namespace MapSuiteMrSids
 		m_SidFile = null;
 	}
 	/// <summary>
+	/// Releases any earlier image, then opens the file; false when it can't be opened.
+	/// </summary>
+	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+	public unsafe bool LoadFile(string filename)
+	{
+		if (!TestLoad())
+			return false;
+		Module1.releaseImage(m_SidFile);
+		using (MyString name = new MyString(filename))
+			m_SidFile = Module1.openImage(name.GetAnsiCharArray());
+		return m_SidFile != null;
+	}
+	/// <summary>
+	/// Decodes the region around (cx, cy), clipped to the image, at the magnification that
+	/// NormalizeParameter makes of level. null when nothing is loaded or the region is empty.
+	/// </summary>
+	private unsafe System.Drawing.Bitmap GetBitmap(int cx, int cy, int width, int height, int level)
+	{
+		if (m_SidFile == null)
+			return null;
+		double mag = level;
+		NormalizeParameter(ref cx, ref cy, ref width, ref height, ref mag);
+		if (width <= 0 || height <= 0)
+			return null;
+		System.Drawing.Bitmap pBitmap = new System.Drawing.Bitmap(width, height,
+			System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+		if (!Module1.readScene(m_SidFile, cx, cy, width, height, mag, pBitmap))
+			return null;
+		return pBitmap;
+	}
+	/// <summary>
 	/// Level 1 requests the region without any level reduction applied by the scaled path.
 	/// </summary>
 	public System.Drawing.Bitmap GetBitmap(int cx, int cy,int width,int height)
@@ -308,6 +339,14 @@ namespace MapSuiteMrSids
 	private bool TestLoad()
 	{
 		return true;
+	}
+	protected virtual unsafe void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]bool disposing)
+	{
+		if (disposing)
+		{
+			Module1.releaseImage(m_SidFile);
+			m_SidFile = null;
+		}
 	}
 		public void Dispose()
 		{
