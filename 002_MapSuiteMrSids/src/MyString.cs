@@ -8,11 +8,12 @@ namespace MapSuiteMrSids
 		public unsafe MyString(string str)
 		{
 			pAStr = null;
+			IntPtr HMem = IntPtr.Zero;
 			try
 			{
 				sbyte* p,pStr,pCh;
 				uint size;
-				IntPtr HMem = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(str);
+				HMem = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(str);
 				pStr = (sbyte*)HMem.ToPointer();
 				p = pStr;
 				while (*p!=0)
@@ -22,11 +23,10 @@ namespace MapSuiteMrSids
 				pCh = (sbyte*)Module1.@new(size);
 				pAStr = pCh;
 				Module1.strcpy_s(pCh, size, pStr);
-				
-				System.Runtime.InteropServices.Marshal.FreeHGlobal(HMem);
 			}
-			catch (Exception)
+			finally
 			{
+				System.Runtime.InteropServices.Marshal.FreeHGlobal(HMem);
 			}
 		}
 		public unsafe sbyte* GetAnsiCharArray()

@@ -11,16 +11,19 @@ namespace MapSuiteMrSids
 		m_SidFile = null;
 	}
 	/// <summary>
-	/// Releases any earlier image, then opens the file; false when it can't be opened.
+	/// Releases any earlier image, then opens the file; false when it can't be opened. A null
+	/// filename throws and keeps the earlier image.
 	/// </summary>
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	public unsafe bool LoadFile(string filename)
 	{
 		if (!TestLoad())
 			return false;
-		Module1.releaseImage(m_SidFile);
 		using (MyString name = new MyString(filename))
+		{
+			Module1.releaseImage(m_SidFile);
 			m_SidFile = Module1.openImage(name.GetAnsiCharArray());
+		}
 		return m_SidFile != null;
 	}
 	/// <summary>
@@ -105,6 +108,7 @@ namespace MapSuiteMrSids
 		// ratio.
 		System.Drawing.Bitmap pScaleBitmap = new System.Drawing.Bitmap((System.Drawing.Image)pOrigBitmap,scaleSz);
 		// pOrigBitmap is not used after this copy.
+		pOrigBitmap.Dispose();
 		GC.Collect();
 		return pScaleBitmap;			
 	}
