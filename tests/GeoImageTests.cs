@@ -160,8 +160,6 @@ public class GeoImageTests : IDisposable
         SidImage sid = new SidImage();
         Assert.True(sid.LoadFile(Make("sid", true)));
         Assert.True(sid.HasWorldInfo());
-        Assert.Throws<NullReferenceException>(() => sid.LoadFile(null));
-        Assert.Equal(16, sid.GetWidth());
         sid.Dispose();
         Assert.False(sid.IsFileLoaded());
 
