@@ -77,22 +77,22 @@ namespace MapSuiteMrSids
 
 		double fscaleWidth, fscaleHeight, fscaleMax;
 
-		int maxwidth,maxheight;
+		int cappedWidth,cappedHeight;
 		// The working size is capped at 500 pixels per side before the scale is chosen, so large
 		// regions are decoded at a coarser level.
 		if (maxWidth < 500)
-		maxwidth = maxWidth;
+		cappedWidth = maxWidth;
 		else
-		maxwidth = 500;
+		cappedWidth = 500;
 		if(maxHeight < 500)
-			maxheight = maxHeight;
+			cappedHeight = maxHeight;
 		else
-			maxheight = 500;
+			cappedHeight = 500;
 		// Example: width 2000 and destWidth 200 give maxWidth 2000, capped to 500, so the scale is
 		// 0.25. With height 1000 and destHeight 100, the capped 500 gives 0.5. The larger value,
 		// 0.5, is kept.
-		fscaleWidth = (double)maxwidth / (double)width;
-		fscaleHeight = (double)maxheight / (double)height;
+		fscaleWidth = (double)cappedWidth / (double)width;
+		fscaleHeight = (double)cappedHeight / (double)height;
 		if (fscaleWidth > fscaleHeight)
 			fscaleMax = fscaleWidth;
 		else
