@@ -26,7 +26,6 @@ internal class Module1
     internal static MapSuiteGeoRaster._GeoImage CreateGeoImageFile(string filename)
     {
         MapSuiteGeoRaster._GeoImage ret = null;
-        ret = null;
         // FILE_TIF and FILE_UNKOWN both fall to default, so the caller gets null and no reader.
         switch (GetFileTypeByFilename(filename)) {
         case FILETYPE.FILE_MRSID:

@@ -35,7 +35,7 @@ namespace MapSuiteMrSids
 		}
 		private unsafe void ReleaseString()
 		{
-			Module1.delete((void*)pAStr);
+			Module1.delete(pAStr);
 		}
 		protected  virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
 		{
@@ -44,7 +44,7 @@ namespace MapSuiteMrSids
         if (disposing )
 		{
 				//释放资源
-				Module1.delete((void*)pAStr);
+				Module1.delete(pAStr);
         }
 		}
 		public void Dispose()

@@ -106,7 +106,7 @@ namespace MapSuiteMrSids
 		System.Drawing.Size scaleSz = new System.Drawing.Size(destWidth,destHeight);
 		// Resamples the decoded region to exactly destWidth by destHeight, whatever its aspect
 		// ratio.
-		System.Drawing.Bitmap pScaleBitmap = new System.Drawing.Bitmap((System.Drawing.Image)pOrigBitmap,scaleSz);
+		System.Drawing.Bitmap pScaleBitmap = new System.Drawing.Bitmap(pOrigBitmap,scaleSz);
 		// pOrigBitmap is not used after this copy.
 		pOrigBitmap.Dispose();
 		GC.Collect();
@@ -311,9 +311,8 @@ namespace MapSuiteMrSids
 		
 		
 		int imageheight = 0;
-		LTIImageStage* pImage2 = m_SidFile;
-		if (pImage2 != null)
-			imageheight = (int)Module1.getHeight((LTIImage*)pImage2);
+		if (pImage != null)
+			imageheight = (int)Module1.getHeight((LTIImage*)pImage);
 		
 		
 		int downheight = y;
@@ -330,8 +329,8 @@ namespace MapSuiteMrSids
 	private int GetLevel(double scale)
 	{
 		double temp, denominator;
-		temp = (double)Math.Log10(scale);
-		denominator = (double)Math.Log10(2);
+		temp = Math.Log10(scale);
+		denominator = Math.Log10(2);
 				
 		
 		
